@@ -62,14 +62,13 @@ namespace DAGenerator
 
                 string colDBType = tableColumns[colName];
 
-                CodeMemberField inputCode = new CodeMemberField(new CodeTypeReference(TypeTransformer.ToCSharpType(colDBType)),
+                CodeMemberField fieldCode = new CodeMemberField(new CodeTypeReference(TypeTransformer.ToCSharpType(colDBType)),
                     "m_" + colNameCS);
 
-                targetClass.Members.Add(inputCode);
+                targetClass.Members.Add(fieldCode);
 
-                string propertyName = colNameCS;
                 CodeMemberProperty propertyCode = new CodeMemberProperty();
-                propertyCode.Name = propertyName;
+                propertyCode.Name = colNameCS;
                 propertyCode.Type = new CodeTypeReference(TypeTransformer.ToCSharpType(colDBType));
 
                 propertyCode.Attributes = MemberAttributes.Public | MemberAttributes.Final;
