@@ -115,7 +115,7 @@ namespace DAGenerator
             CodeMemberMethod targetMethod = new CodeMemberMethod();
             targetMethod.Name = methodName;
             targetMethod.Attributes = MemberAttributes.Public | MemberAttributes.Final;
-            targetMethod.Parameters.Add(new CodeParameterDeclarationExpression(new CodeTypeReference(methodName.Substring(6)), "entity"));
+            targetMethod.Parameters.Add(new CodeParameterDeclarationExpression(new CodeTypeReference(csName), "entity"));
 
             CodeVariableDeclarationStatement declareStatement =
                 new CodeVariableDeclarationStatement("DataCommand", "command");
